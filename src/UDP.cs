@@ -1,0 +1,136 @@
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using UnityEngine;
+using System;
+
+/// <summary>
+/// Exchanges data with the local service: 24-byte packets in, 8-byte packets out.
+/// </summary>
+public class UDP : MonoBehaviour
+{
+    private Socket sock;
+    private Thread ReceiveListern;
+
+    private static IPEndPoint ipSelf = new IPEndPoint(IPAddress.Parse("127.0.0.1"), 100);
+    private static IPEndPoint ipRemote = new IPEndPoint(IPAddress.Parse("127.0.0.1"), 200);
+    private static EndPoint ipany = ipRemote;
+    /// <summary>
+    /// Packet layout: bytes 0–1 are the header 0xA5 0x5A, bytes 2–21 are five floats, and bytes 22
+    /// and 23 are order1 and order2.
+    /// </summary>
+    private byte[] ReceivedData = new byte[24];
+    public float[] ConvertedData = { 0f, -50f, -100f, 50f, 100f };
+    public byte[] order = { 0x03, 0x03 };
+    public GameObject obj;
+    private SyncVars mSync;
+    // Start is called before the first frame update
+    void Start()
+    {
+        mSync = obj.GetComponent<SyncVars>();
+
+        sock = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
+        sock.Bind(ipSelf);
+        Debug.Log("server start...");
+        // A blocking receive runs on its own thread, so the main loop never waits on the socket.
+        ReceiveListern = new Thread(new ThreadStart(ReceiveData));
+
+        ReceiveListern.Start();
+
+        InvokeRepeating(nameof(SendData), 1f, 0.1f);
+
+
+    }
+
+    private void Update()
+    {
+        // Until a packet with a valid header arrives, the buffer fails this check and the defaults
+        // stay in use.
+        if ((ReceivedData[0] == 0xa5) && (ReceivedData[1] == 0x5a))
+        {
+            // BitConverter uses this machine's byte order, so the sender must match it.
+            ConvertedData[0] = System.BitConverter.ToSingle(ReceivedData, 2);
+            ConvertedData[1] = System.BitConverter.ToSingle(ReceivedData, 6);
+            ConvertedData[2] = System.BitConverter.ToSingle(ReceivedData, 10);
+
+            ConvertedData[3] = System.BitConverter.ToSingle(ReceivedData, 14);
+            ConvertedData[4] = System.BitConverter.ToSingle(ReceivedData, 18);
+
+
+            order[0] = ReceivedData[22];
+            order[1] = ReceivedData[23];
+        }
+    }
+
+    private void ReceiveData()
+    {
+        try
+        {
+
+            while (true)
+            {
+               
+                    // Every datagram overwrites the same buffer. Datagrams longer than 24 bytes
+                    // throw here.
+                    sock.ReceiveFrom(ReceivedData, ref ipany);
+            }
+
+
+        }
+        catch (Exception)
+        {
+            // After an exception, the receive loop restarts on a new thread while this thread is
+            // still alive.
+            if (ReceiveListern.IsAlive == true)
+            {
+                ReStartRec();
+
+            }
+
+        }
+
+    }
+
+    private void ReStartRec()
+    {
+        ReceiveListern = new Thread(new ThreadStart(ReceiveData));
+        ReceiveListern.Start();
+    }
+
+    float PedPos_1 = 4;
+    void SendData()
+    {
+
+        // The divisor 0.1 matches the SendData interval. For example, a move from 4 to 3.8 gives a
+        // speed of 2.
+        float speed = Mathf.Abs(mSync.PedPos - PedPos_1) / 0.1f;
+
+        byte[] cofactor = new byte[8];
+
+        // Output packet: bytes 0–3 hold the negated position and bytes 4–7 the speed.
+        byte[] newdata = BitConverter.GetBytes(-mSync.PedPos);
+        byte[] newdataspeed = BitConverter.GetBytes(speed);
+        Array.Copy(newdata, cofactor, 4);
+        Array.Copy(newdataspeed, 0, cofactor, 4, 4);
+        sock.SendTo(cofactor, cofactor.Length, SocketFlags.None, ipRemote);
+        // The current value is kept for the next speed calculation.
+        PedPos_1 = mSync.PedPos;
+    }
+
+
+    void OnApplicationQuit()
+    {
+        CancelInvoke();
+
+        if (ReceiveListern != null)
+        {
+            ReceiveListern.Abort();
+        }
+
+        if (sock != null)
+        {
+            sock.Close();
+        }
+    }
+
+}
