@@ -79,9 +79,9 @@ public class UDP : MonoBehaviour
         }
         catch (Exception)
         {
-            // After an exception, the receive loop restarts on a new thread while this thread is
-            // still alive.
-            if (ReceiveListern.IsAlive == true)
+            // After an exception, the receive loop restarts on a new thread, unless OnApplicationQuit
+            // is aborting this one.
+            if ((ReceiveListern.ThreadState & ThreadState.AbortRequested) == 0)
             {
                 ReStartRec();
 
