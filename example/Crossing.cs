@@ -13,7 +13,7 @@ using UnityEngine;
 
 public static class Crossing
 {
-    public static readonly string[] Vehicles = { "CAV1", "CAV2", "CAV3", "CAV4" };
+    static readonly string[] Vehicles = { "CAV1", "CAV2", "CAV3", "CAV4" };
     public static readonly string[] Lights = { "Signal", "Signal1", "Signal2", "Signal3" };
 
     public static NetworkManager BuildScene()
