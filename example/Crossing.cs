@@ -25,7 +25,7 @@ public static class Crossing
 
         NetworkManager manager = new GameObject("NetworkManager").AddComponent<NetworkManager>();
         manager.gameObject.AddComponent<MirrorStart>();
-        new GameObject("Player").AddComponent<EmptyPlayer>();
+        new GameObject("Player").AddComponent<EmptyPlayer>().isLocalPlayer = true;
         new GameObject("Main Camera").tag = "MainCamera";
 
         Place<CAV1Move>(Vehicles[0], -6).obj = sync;
@@ -109,6 +109,6 @@ public static class Crossing
         Console.WriteLine("vehicles z {0} | pedestrian x {1:0.00} | lights {2}",
             string.Join(" ", Vehicles.Select(v => GameObject.Find(v).transform.position.z.ToString("0.00"))),
             GameObject.Find("Pedestrian").transform.position.x,
-            string.Join(", ", Lights.Select(l => GameObject.Find(l).GetComponent<Renderer>().material).Select(m => m.name + " " + m.GetFloat("_Cutoff"))));
+            string.Join(", ", Lights.Select(l => GameObject.Find(l).GetComponent<Renderer>().sharedMaterial).Select(m => m.name + " " + m.GetFloat("_Cutoff"))));
     }
 }

@@ -26,6 +26,11 @@ public class EmptyPlayer : NetworkBehaviour
     public override void OnStartClient()
 
     {
+        // Each client sends from its own player only: it has no authority over the others.
+        if (!isLocalPlayer)
+        {
+            return;
+        }
         mTrans = GameObject.FindGameObjectWithTag("MainCamera").GetComponent<Transform>();
         // Sends the camera x every 0.1 s, starting after 0.3 s.
         InvokeRepeating(nameof(ChangeValue), 0.3f, 0.1f);

@@ -42,7 +42,7 @@ public class SignalSetting : MonoBehaviour {
             case 0:
                 // Only a matching signal value changes the material. Any other value leaves it as
                 // it is.
-                if (mRenderer.material != MatStop)
+                if (mRenderer.sharedMaterial != MatStop)
                 {
                     mRenderer.material = MatStop;
 					
@@ -50,7 +50,7 @@ public class SignalSetting : MonoBehaviour {
                 break;
 
             case 1:
-                if (mRenderer.material != MatCross)
+                if (mRenderer.sharedMaterial != MatCross)
                 {
                     mRenderer.material = MatCross;
 					
@@ -58,7 +58,7 @@ public class SignalSetting : MonoBehaviour {
                 break;
 
             case 2:
-                if (mRenderer.material != MatGrey)
+                if (mRenderer.sharedMaterial != MatGrey)
                 {
                     mRenderer.material = MatGrey;
 					

@@ -40,7 +40,7 @@ public class SignalSetting3 : MonoBehaviour {
         {
 
             case 0:
-                if (mRenderer.material != MatStop)
+                if (mRenderer.sharedMaterial != MatStop)
                 {
                     mRenderer.material = MatStop;
 					
@@ -48,7 +48,7 @@ public class SignalSetting3 : MonoBehaviour {
                 break;
 
             case 1:
-                if (mRenderer.material != MatCross)
+                if (mRenderer.sharedMaterial != MatCross)
                 {
                     mRenderer.material = MatCross;
 					
@@ -56,7 +56,7 @@ public class SignalSetting3 : MonoBehaviour {
                 break;
 
             case 2:
-                if (mRenderer.material != MatGrey)
+                if (mRenderer.sharedMaterial != MatGrey)
                 {
                     mRenderer.material = MatGrey;
 					

@@ -44,21 +44,25 @@ public class UDP : MonoBehaviour
 
     private void Update()
     {
-        // Until a packet with a valid header arrives, the buffer fails this check and the defaults
-        // stay in use.
-        if ((ReceivedData[0] == 0xa5) && (ReceivedData[1] == 0x5a))
+        // The receive thread writes the buffer under the same lock, so the fields come from one packet.
+        lock (ReceivedData)
         {
-            // BitConverter uses this machine's byte order, so the sender must match it.
-            ConvertedData[0] = System.BitConverter.ToSingle(ReceivedData, 2);
-            ConvertedData[1] = System.BitConverter.ToSingle(ReceivedData, 6);
-            ConvertedData[2] = System.BitConverter.ToSingle(ReceivedData, 10);
+            // Until a packet with a valid header arrives, the buffer fails this check and the defaults
+            // stay in use.
+            if ((ReceivedData[0] == 0xa5) && (ReceivedData[1] == 0x5a))
+            {
+                // BitConverter uses this machine's byte order, so the sender must match it.
+                ConvertedData[0] = System.BitConverter.ToSingle(ReceivedData, 2);
+                ConvertedData[1] = System.BitConverter.ToSingle(ReceivedData, 6);
+                ConvertedData[2] = System.BitConverter.ToSingle(ReceivedData, 10);
 
-            ConvertedData[3] = System.BitConverter.ToSingle(ReceivedData, 14);
-            ConvertedData[4] = System.BitConverter.ToSingle(ReceivedData, 18);
+                ConvertedData[3] = System.BitConverter.ToSingle(ReceivedData, 14);
+                ConvertedData[4] = System.BitConverter.ToSingle(ReceivedData, 18);
 
 
-            order[0] = ReceivedData[22];
-            order[1] = ReceivedData[23];
+                order[0] = ReceivedData[22];
+                order[1] = ReceivedData[23];
+            }
         }
     }
 
@@ -67,21 +71,26 @@ public class UDP : MonoBehaviour
         try
         {
 
+            byte[] packet = new byte[24];
             while (true)
             {
                
-                    // Every datagram overwrites the same buffer. Datagrams longer than 24 bytes
-                    // throw here.
-                    sock.ReceiveFrom(ReceivedData, ref ipany);
+                    // Every datagram overwrites the same buffer, under its lock. Datagrams longer
+                    // than 24 bytes throw here.
+                    sock.ReceiveFrom(packet, ref ipany);
+                    lock (ReceivedData)
+                    {
+                        Array.Copy(packet, ReceivedData, packet.Length);
+                    }
             }
 
 
         }
-        catch (Exception)
+        catch (Exception e)
         {
-            // After an exception, the receive loop restarts on a new thread, unless OnApplicationQuit
-            // is aborting this one.
-            if ((ReceiveListern.ThreadState & ThreadState.AbortRequested) == 0)
+            // After a socket error, the receive loop restarts on a new thread. When OnApplicationQuit
+            // aborts the thread or closes the socket, it ends.
+            if (e is SocketException)
             {
                 ReStartRec();
 

@@ -129,11 +129,12 @@ public class CrossingTests : IDisposable
         udp.ConvertedData = new[] { 0, ahead, ahead, -ahead, -ahead };
         udp.order = new[] { order1, order2 };
         Run(1.05f);
-        Material[] materials = Array.ConvertAll(Crossing.Lights, name => GameObject.Find(name).GetComponent<Renderer>().material);
+        Material[] materials = Array.ConvertAll(Crossing.Lights, name => GameObject.Find(name).GetComponent<Renderer>().sharedMaterial);
         Assert.All(materials, material => Assert.Equal(shown, material.name));
         Assert.All(materials, material => Assert.Equal(shown == "grey" ? 0 : 1, material.GetFloat("_Cutoff")));
         Run(0.3f);
         Assert.All(materials, material => Assert.Equal(shown == "grey" ? 0 : 0.128f, material.GetFloat("_Cutoff")));
+        Assert.Equal(12, Resources.FindObjectsOfTypeAll<Material>().Length);
     }
 
     [Fact]

@@ -16,6 +16,10 @@ namespace Mirror
 
     public class NetworkBehaviour : MonoBehaviour
     {
+        // True on the client's own player. Mirror sets it when it spawns that player; here the scene's
+        // builder does.
+        public bool isLocalPlayer;
+
         public virtual void OnStartServer() { }
 
         public virtual void OnStartClient() { }

@@ -78,12 +78,39 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        public Material material;
+        public Material sharedMaterial;
+        Material instance;
+
+        // As in Unity, reading material gives this renderer its own copy of the material it shows, and
+        // setting it shows the material given.
+        public Material material
+        {
+            get
+            {
+                if (instance == null || instance != sharedMaterial)
+                {
+                    instance = sharedMaterial = new Material(sharedMaterial);
+                }
+                return instance;
+            }
+            set { sharedMaterial = value; }
+        }
     }
 
     public class Material : Object
     {
         readonly Dictionary<string, float> floats = new Dictionary<string, float>();
+
+        public Material()
+        {
+            Engine.Materials.Add(this);
+        }
+
+        public Material(Material source) : this()
+        {
+            name = source.name + " (Instance)";
+            floats = new Dictionary<string, float>(source.floats);
+        }
 
         public float GetFloat(string name)
         {
@@ -140,6 +167,7 @@ namespace UnityEngine
 
         internal static readonly List<GameObject> Objects = new List<GameObject>();
         internal static readonly List<Invocation> Invokes = new List<Invocation>();
+        internal static readonly List<Material> Materials = new List<Material>();
         static readonly List<MonoBehaviour> started = new List<MonoBehaviour>();
 
         public static void Frame(float deltaTime)
@@ -177,6 +205,7 @@ namespace UnityEngine
             }
             Objects.Clear();
             Invokes.Clear();
+            Materials.Clear();
             started.Clear();
             Time.time = 0;
         }
@@ -187,6 +216,15 @@ namespace UnityEngine
         public static void Quit()
         {
             Engine.Quit();
+        }
+    }
+
+    public static class Resources
+    {
+        // Of the loaded objects, this stand-in keeps only the materials.
+        public static T[] FindObjectsOfTypeAll<T>() where T : Object
+        {
+            return Engine.Materials.OfType<T>().ToArray();
         }
     }
 
