@@ -87,7 +87,7 @@ namespace UnityEngine
         {
             get
             {
-                if (instance == null || instance != sharedMaterial)
+                if (instance != sharedMaterial)
                 {
                     instance = sharedMaterial = new Material(sharedMaterial);
                 }
