@@ -115,7 +115,7 @@ public class SignalSetting : MonoBehaviour {
 
         if (_order1 == 3)
         {//平时灰灯
-            return (byte)(2);
+            return 2;
         }
         else
 

@@ -113,7 +113,7 @@ public class SignalSetting2 : MonoBehaviour {
 
         if (_order1 == 3)
         {//平时灰灯
-            return (byte)(2);
+            return 2;
         }
         else
 
