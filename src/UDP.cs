@@ -114,14 +114,14 @@ public class UDP : MonoBehaviour
         // speed of 2.
         float speed = Mathf.Abs(mSync.PedPos - PedPos_1) / 0.1f;
 
-        byte[] cofactor = new byte[8];
+        byte[] packet = new byte[8];
 
         // Output packet: bytes 0–3 hold the negated position and bytes 4–7 the speed.
         byte[] newdata = BitConverter.GetBytes(-mSync.PedPos);
         byte[] newdataspeed = BitConverter.GetBytes(speed);
-        Array.Copy(newdata, cofactor, 4);
-        Array.Copy(newdataspeed, 0, cofactor, 4, 4);
-        sock.SendTo(cofactor, cofactor.Length, SocketFlags.None, ipRemote);
+        Array.Copy(newdata, packet, 4);
+        Array.Copy(newdataspeed, 0, packet, 4, 4);
+        sock.SendTo(packet, packet.Length, SocketFlags.None, ipRemote);
         // The current value is kept for the next speed calculation.
         PedPos_1 = mSync.PedPos;
     }
