@@ -106,13 +106,13 @@ public class UDP : MonoBehaviour
         ReceiveListern.Start();
     }
 
-    float PedPos_1 = 4;
+    float lastPedPos = 4;
     void SendData()
     {
 
         // The divisor 0.1 matches the SendData interval. For example, a move from 4 to 3.8 gives a
         // speed of 2.
-        float speed = Mathf.Abs(mSync.PedPos - PedPos_1) / 0.1f;
+        float speed = Mathf.Abs(mSync.PedPos - lastPedPos) / 0.1f;
 
         byte[] packet = new byte[8];
 
@@ -123,7 +123,7 @@ public class UDP : MonoBehaviour
         Array.Copy(newdataspeed, 0, packet, 4, 4);
         sock.SendTo(packet, packet.Length, SocketFlags.None, ipRemote);
         // The current value is kept for the next speed calculation.
-        PedPos_1 = mSync.PedPos;
+        lastPedPos = mSync.PedPos;
     }
 
 
