@@ -71,10 +71,10 @@ public class SignalSetting3 : MonoBehaviour {
 		// are shared, so every renderer that uses them blinks in step.
 		if(Signal != 2)
 		{
-				float k2 = MatCross.GetFloat( "_Cutoff" );
-				float k1 = MatStop.GetFloat( "_Cutoff" );
+				float cutoffCross = MatCross.GetFloat( "_Cutoff" );
+				float cutoffStop = MatStop.GetFloat( "_Cutoff" );
 
-				if( k2 > 0.5f )
+				if( cutoffCross > 0.5f )
 				{
 					MatCross.SetFloat( "_Cutoff", 0.128f );
 				}
@@ -84,7 +84,7 @@ public class SignalSetting3 : MonoBehaviour {
 				}
 
 
-				if( k1 > 0.5f )
+				if( cutoffStop > 0.5f )
 				{
 					MatStop.SetFloat( "_Cutoff", 0.128f );
 				}
@@ -93,8 +93,8 @@ public class SignalSetting3 : MonoBehaviour {
 					MatStop.SetFloat( "_Cutoff", 1 );
 				}
 
-				cutvalueC = k2;
-				cutvalueS = k1;
+				cutvalueC = cutoffCross;
+				cutvalueS = cutoffStop;
 		}
     }
 
