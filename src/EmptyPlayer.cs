@@ -39,8 +39,7 @@ public class EmptyPlayer : NetworkBehaviour
     void ChangeValue()
     {
       
-        float value = mTrans.position.x;
-        CmdChangePedPos(value);
+        CmdChangePedPos(mTrans.position.x);
 
 
     }
