@@ -71,7 +71,7 @@ public class UDP : MonoBehaviour
         try
         {
 
-            byte[] packet = new byte[24];
+            byte[] packet = new byte[ReceivedData.Length];
             while (true)
             {
                
